@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Template : MonoBehaviour {
+	
+	// Use this for initialization
+	void Awake () {}
+	void Start () {}
+	
+	// Update is called once per frame
+	void Update () {}
+}
