@@ -10,7 +10,7 @@ namespace UnityEngine {
 	}
 
 	public class Object {
-		static List<Object> destroyed = new List<Object>();
+		internal static List<Object> destroyed = new List<Object>();
 
 		public virtual string name { get; set; }
 
@@ -31,16 +31,6 @@ namespace UnityEngine {
 
 		public static void Destroy(Object target) {
 			destroyed.Add(target);
-		}
-
-		internal static void DestroyAsked() {
-			foreach (Object target in destroyed) {
-				if (target is GameObject)
-					GameObject.all.Remove((GameObject)target);
-				else
-					((Component)target).gameObject.components.Remove((Component)target);
-			}
-			destroyed.Clear();
 		}
 
 		public static void DontDestroyOnLoad(Object target) {
@@ -66,10 +56,7 @@ namespace UnityEngine {
 		public readonly Transform transform = new Transform();
 		public int layer;
 
-		public GameObject() : this("New Game Object") {
-		}
-
-		public GameObject(string name) {
+		public GameObject(string name = "New Game Object") {
 			this.name = name;
 			activeSelf = true;
 			transform.gameObject = this;
@@ -120,7 +107,7 @@ namespace UnityEngine {
 		internal void Send(string message, params object[] arguments) {
 			MethodInfo method = GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (method != null && gameObject.activeSelf)
-				method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : arguments, null);
+				method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, arguments, null);
 		}
 	}
 
@@ -251,7 +238,7 @@ namespace UnityEngine {
 	}
 
 	public struct Quaternion {
-		public static readonly Quaternion identity = new Quaternion();
+		public static readonly Quaternion identity;
 		public float angle;
 	}
 
@@ -383,7 +370,13 @@ namespace UnityEngine {
 			}
 			foreach (Component component in live.Where(c => c.started))
 				component.Send("Update");
-			Object.DestroyAsked();
+			foreach (Object target in Object.destroyed) {
+				if (target is GameObject)
+					GameObject.all.Remove((GameObject)target);
+				else
+					((Component)target).gameObject.components.Remove((Component)target);
+			}
+			Object.destroyed.Clear();
 			Input.EndFrame();
 			if (levelAsked != null) {
 				GameObject.all.RemoveAll(o => !o.kept);
