@@ -167,13 +167,13 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void AnIngredientHittingAWallDropsACopyAtTheCentreAndStopsBeingOne() {
+	public void AnIngredientHittingAWallDropsACopyAtTheCentreAndLeavesTheScene() {
 		StartRound();
 		Ingredient patty = Loose("Patty");
 		int pieces = All<Ingredient>().Length;
 		patty.transform.position = new Vector3(0, 7);
 		Run(1);
-		Assert.Null(patty.GetComponent<Ingredient>());
+		Assert.DoesNotContain(patty.rigidbody, All<Rigidbody>());
 		Assert.Equal(pieces, All<Ingredient>().Length);
 		Assert.Contains(All<Ingredient>(), piece => piece.name == "Patty" && piece.transform.position.Equals(Vector3.zero));
 	}

@@ -8,7 +8,7 @@ public class DestroyWall : MonoBehaviour {
 		
 		if (ingredient != null) {
 			GameManager.CreateIngredient(ingredient);
-	        Destroy(ingredient);
+	        Destroy(ingredient.gameObject);
 		}
     }
 }
