@@ -67,15 +67,14 @@ public class Player : MonoBehaviour {
 		string gamepadPrefix = "Player"+gamepadIndex;
 		
 		Vector3 dir = new Vector3(Input.GetAxisRaw(gamepadPrefix+"H1"), Input.GetAxisRaw(gamepadPrefix+"V1"));
-		float axis = Input.GetAxisRaw(gamepadPrefix+"Trigger");
-		float rotationAxis = axis;
+		float rotationAxis = Input.GetAxisRaw(gamepadPrefix+"Trigger");
 
 		if (useSpeedInsteadOfForce) {
-	        rigidbody.MovePosition(transform.position + (Vector3)dir * speedMovement * Time.fixedDeltaTime);
+	        rigidbody.MovePosition(transform.position + dir * speedMovement * Time.fixedDeltaTime);
 			rigidbody.velocity = Vector3.zero;
 		}
 		else {
-			rigidbody.AddRelativeForce(transform.InverseTransformDirection((Vector3)dir * (float)forceMovement));
+			rigidbody.AddRelativeForce(transform.InverseTransformDirection(dir * forceMovement));
 		}
 		transform.RotateAround (Vector3.forward, rotationAxis * rotationSpeed * Time.fixedDeltaTime);
 	}
