@@ -50,8 +50,7 @@ public class GameManager : MonoBehaviour {
 	void Start () {
 		gameOver = false;
 		
-		Ingredient[] test = CreateSandwichIngredients(5);
-		expectedIngredients = MakeExampleSandwich(test);
+		expectedIngredients = MakeExampleSandwich(CreateSandwichIngredients(5));
 		
 		RandomizeIngredientsPositions();
 	}
